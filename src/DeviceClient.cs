@@ -34,7 +34,7 @@ namespace Galbetor.Module.G90proX
     public class DeviceClient : Common.KeyboardMouse.BaseDeviceClient
     {
         private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
-        private readonly LiteCollection<ProfileRaw> ProfilesCollection;
+        private readonly ILiteCollection<ProfileRaw> ProfilesCollection;
         private readonly LiteDatabase CurrentDatabase;
         private Configuration CurrentConfiguration;
         protected int LeftButton = 0;
@@ -385,7 +385,7 @@ namespace Galbetor.Module.G90proX
         public override void RestoreToFactory()
         {
             //Database
-            ProfilesCollection.Delete(_ => true);
+            ProfilesCollection.DeleteMany(_ => true);
             CurrentConfiguration.Delete();
             CurrentConfiguration = null;
             CurrentMacroManager.Restory();
