@@ -95,34 +95,32 @@ namespace Galbetor.Module.G90proX
         public int DPIActiveIndex
         {
             get => Packet.DPIActiveIndex;
-            set
-            {
-                if (value == Packet.DPIActiveIndex) return;
-                Packet.DPIActiveIndex = value;
-                Changed(nameof(DPIActiveIndex), value, "WriteDPIActiveIndexPacket");
-            }
+            set => Write(value, Packet.DPIActiveIndex, v => Packet.DPIActiveIndex = v, nameof(DPIActiveIndex), "WriteDPIActiveIndexPacket");
         }
         public int DPILevel
         {
             get => Packet.DPILevel;
             set
             {
-                if (value == Packet.DPILevel) return;
-                Packet.DPILevel = value;
-                Changed(nameof(DPILevel), value, "WriteDPIMaxLevelPacket");
                 // The active level stays among the levels in use.
-                if (DPIActiveIndex >= value) DPIActiveIndex = value - 1;
+                if (Write(value, Packet.DPILevel, v => Packet.DPILevel = v, nameof(DPILevel), "WriteDPIMaxLevelPacket") && DPIActiveIndex >= value)
+                    DPIActiveIndex = value - 1;
             }
         }
         public int ReportRate
         {
             get => Packet.ReportRate;
-            set
-            {
-                if (value == Packet.ReportRate) return;
-                Packet.ReportRate = value;
-                Changed(nameof(ReportRate), value, "WriteReportRatePacket");
-            }
+            set => Write(value, Packet.ReportRate, v => Packet.ReportRate = v, nameof(ReportRate), "WriteReportRatePacket");
+        }
+        /// <summary>
+        /// Writes a packet field that the view changed; false when the field had the value already.
+        /// </summary>
+        private bool Write(int value, int current, Action<int> write, string property, string contract)
+        {
+            if (value == current) return false;
+            write(value);
+            Changed(property, value, contract);
+            return true;
         }
         private void SetDPI(int level, int value)
         {
