@@ -387,7 +387,9 @@ namespace Galbetor.Module.G90proX
             //Database
             ProfilesCollection.DeleteMany(_ => true);
             CurrentConfiguration.Delete();
-            CurrentConfiguration = null;
+            CurrentConfiguration = new Configuration();
+            Database.BaseModel.EnableOpeartion(CurrentDatabase.GetCollection<Configuration>(), CurrentConfiguration);
+            CurrentConfiguration.Upsert();
             CurrentMacroManager.Restory();
             System.IO.File.Delete(CommonPath.GetFilePath($@"legion_user_{SupportedDeviceModule()}_color.db"));
             //Restore
@@ -503,12 +505,13 @@ namespace Galbetor.Module.G90proX
                 modelView.ProfileRaw.Delete();
             }
             // Deleting the selected profile moves the selection to the first remaining profile and
-            // writes it to the device.
+            // writes it to the device, if one remains.
             if (profile == DeviceViewModel.GetSelectedProfile())
             {
                 var next = DeviceViewModel.Profiles.Where(x => x != profile).FirstOrDefault();
                 DeviceViewModel.SetCurrentProfile(next);
-                WriteCurrentProfileToDevice(next);
+                if (next != null)
+                    WriteCurrentProfileToDevice(next);
             }
         }
     }

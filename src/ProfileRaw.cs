@@ -66,8 +66,9 @@ namespace Galbetor.Module.G90proX
 
         public object Clone()
         {
-            // Each macro array is copied, so the clone shares no buffers with this profile.
-            var tmp = (from item in ProfileMacroData
+            // Each macro array is copied, so the clone shares no buffers with this profile. A null
+            // macro list stays null in the copy.
+            var tmp = ProfileMacroData == null ? null : (from item in ProfileMacroData
                       select item.Clone() as byte[]).ToList();
             return new ProfileRaw()
             {

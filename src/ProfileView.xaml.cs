@@ -1,5 +1,6 @@
 using Legion.Haller;
 using Galbetor.UI.Mouse;
+using NLog;
 using ReactiveUI;
 using System;
 using System.Diagnostics;
@@ -16,6 +17,7 @@ namespace Galbetor.Module.G90proX
     /// </summary>
     public partial class ProfileView : ReactiveUserControl<ProfileViewModel>
     {
+        private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
         public ProfileView()
         {
             InitializeComponent();
@@ -86,8 +88,10 @@ namespace Galbetor.Module.G90proX
 
                 // Activation can run again on the same view. Removing the handler before adding it
                 // keeps exactly one subscription, so each message triggers one CheckStatus.
+                // Deactivation removes it, so a view that is gone is not kept alive or checked.
                 MainWindow.Fw_Msg -= ViewModel_Fw_Msg;
                 MainWindow.Fw_Msg += ViewModel_Fw_Msg;
+                Disposable.Create(() => MainWindow.Fw_Msg -= ViewModel_Fw_Msg).DisposeWith(disposables);
                 CheckStatus();
             });
 
@@ -172,7 +176,7 @@ namespace Galbetor.Module.G90proX
             }
             catch (Exception ex)
             {
-
+                Logger.Error(ex, "G90proX firmware updater could not be started");
             }
         }
 
@@ -246,11 +250,11 @@ namespace Galbetor.Module.G90proX
             }
             catch (Exception ex)
             {
-
+                msg = ex.Message;
             }
 
-            // This is reached when starting or waiting on the checker throws. msg then keeps the
-            // caller's value.
+            // This is reached when starting or waiting on the checker throws. msg then holds the
+            // error.
             return false;
         }
 

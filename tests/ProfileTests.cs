@@ -43,6 +43,7 @@ public class ProfileTests
         Copy.ProfileMacroData[0][1] = 0;
         Assert.Equal(3, Profile.ProfileRawPacket[0]);
         Assert.Equal(8, Profile.ProfileMacroData[0][1]);
+        Assert.Null(((ProfileRaw)new ProfileRaw() { ProfileRawPacket = DefaultProfile.Raw }.Clone()).ProfileMacroData);
     }
 
     [Fact]
