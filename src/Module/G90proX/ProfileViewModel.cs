@@ -79,7 +79,7 @@ namespace Galbetor.Module.G90proX
                 // The effect list shows no selection (-1) while its items are being replaced.
                 if (value == Packet.Effect || value < 0) return;
                 Packet.Effect = value;
-                Changed(nameof(LightingEffect0), Packet.LightingData, "WriteLightingPacket");
+                SaveAndSend(nameof(LightingEffect0), Packet.LightingData, "WriteLightingPacket");
                 this.RaisePropertyChanged(nameof(VisibilityColor0));
                 this.RaisePropertyChanged(nameof(VisibilityColor0Alt));
             }
@@ -119,14 +119,14 @@ namespace Galbetor.Module.G90proX
         {
             if (value == current) return false;
             write(value);
-            Changed(property, value, contract);
+            SaveAndSend(property, value, contract);
             return true;
         }
         private void SetDPI(int level, int value)
         {
             if (value == Packet.GetDPI(level).X) return;
             Packet.SetDPI(level, value, value);
-            Changed($"DPI{level}", (level, value, value), "WritePerformanceValuePacket");
+            SaveAndSend($"DPI{level}", (level, value, value), "WritePerformanceValuePacket");
         }
         private Color GetColor(int which)
         {
@@ -137,7 +137,7 @@ namespace Galbetor.Module.G90proX
         {
             if (value == GetColor(which)) return;
             Packet.SetColor(which, value.R, value.G, value.B);
-            Changed(property, Packet.LightingData, "WriteLightingPacket");
+            SaveAndSend(property, Packet.LightingData, "WriteLightingPacket");
         }
         /// <summary>
         /// A button remapped from its menu; a macro's bytes are kept as [button index, bytes...].
@@ -153,7 +153,7 @@ namespace Galbetor.Module.G90proX
             ProfileRaw.Updata();
             Bus.SendMessage((Packet.KeyData(index, Macro), index), "WriteActionPacket");
         }
-        private void Changed<T>(string property, T message, string contract)
+        private void SaveAndSend<T>(string property, T message, string contract)
         {
             ProfileRaw.Updata();
             this.RaisePropertyChanged(property);
