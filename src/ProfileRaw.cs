@@ -68,13 +68,12 @@ namespace Galbetor.Module.G90proX
         {
             // Each macro array is copied, so the clone shares no buffers with this profile. A null
             // macro list stays null in the copy.
-            var tmp = ProfileMacroData == null ? null : (from item in ProfileMacroData
-                      select item.Clone() as byte[]).ToList();
             return new ProfileRaw()
             {
                 ProfileName = ProfileName,
                 ProfileRawPacket = ProfileRawPacket.Clone() as byte[],
-                ProfileMacroData = tmp,
+                ProfileMacroData = ProfileMacroData == null ? null : (from item in ProfileMacroData
+                                   select item.Clone() as byte[]).ToList(),
             };
         }
     }

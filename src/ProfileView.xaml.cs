@@ -201,7 +201,7 @@ namespace Galbetor.Module.G90proX
                         this.tbl_msg.Text = msg;
                     });
             }
-            catch (Exception ex)
+            catch (Exception)
             {
 
             }
